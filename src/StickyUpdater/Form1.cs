@@ -22,8 +22,11 @@ namespace StickyUpdater
             Path.GetTempPath() + "package.7z",
             Path.GetTempPath() + "1145141919810" + RandomStringGenerator.Generate(15)
         };
-        private string verInfo = @"https://updates.example/SMB_UpdateProject/main/version.txt";
-        private string extractor = @"https://github.com/uup-dump/containment-zone/raw/5134346710639ff202895b217e6fe0d055c23f0a/7zr.exe";
+        private string verInfo = Environment.GetEnvironmentVariable("VERINFO_URL") ?? @"https://updates.example/SMB_UpdateProject/main/version.txt";
+        private string extractor = Environment.GetEnvironmentVariable("EXTRACTOR_URL") ?? @"https://github.com/uup-dump/containment-zone/raw/5134346710639ff202895b217e6fe0d055c23f0a/7zr.exe";
+        private string extractorMD5 = Environment.GetEnvironmentVariable("EXTRACTOR_MD5") ?? "8693D7EA0B258EDF72C6EF7CFF1E46FB";
+        private string package64MD5 = Environment.GetEnvironmentVariable("PACKAGE_MD5") ?? "F87C1FB157DEDAB3CBE2CF749AC7185E";
+        private string package32MD5 = Environment.GetEnvironmentVariable("PACKAGE_MD5") ?? "3776550519F57529DC1AA2F75001376F";
         private IContainer components = null;
 
         public Form1()
@@ -41,7 +44,7 @@ namespace StickyUpdater
         {
             if (File.Exists(programPaths[0]))
             {
-                if (KeyGenerator.GetMD5Checksum(programPaths[0]) != "8693D7EA0B258EDF72C6EF7CFF1E46FB")
+                if (KeyGenerator.GetMD5Checksum(programPaths[0]) != extractorMD5)
                 {
                     DownloadFile(extractor, programPaths[0]);
                 }
@@ -119,7 +122,7 @@ namespace StickyUpdater
                 {
                     if (Environment.Is64BitOperatingSystem)
                     {
-                        if (KeyGenerator.GetMD5Checksum(programPaths[1]) != "F87C1FB157DEDAB3CBE2CF749AC7185E")
+                        if (KeyGenerator.GetMD5Checksum(programPaths[1]) != package64MD5)
                         {
                             DownloadFile(url, programPaths[1]);
                             return;
@@ -127,7 +130,7 @@ namespace StickyUpdater
                     }
                     else
                     {
-                        if (KeyGenerator.GetMD5Checksum(programPaths[1]) != "3776550519F57529DC1AA2F75001376F")
+                        if (KeyGenerator.GetMD5Checksum(programPaths[1]) != package32MD5)
                         {
                             DownloadFile(url, programPaths[1]);
                             return;
@@ -139,7 +142,7 @@ namespace StickyUpdater
                     DownloadFile(url, programPaths[1]);
                     return;
                 }
-                if (KeyGenerator.GetMD5Checksum(programPaths[0]) != "8693D7EA0B258EDF72C6EF7CFF1E46FB")
+                if (KeyGenerator.GetMD5Checksum(programPaths[0]) != extractorMD5)
                 {
                     DownloadFile(extractor, programPaths[0]);
                     return;
