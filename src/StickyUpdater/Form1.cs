@@ -153,7 +153,7 @@ namespace StickyUpdater
 
 
                 foreach (var file in files)
-                    if (file != savePath + "\\StickyUpdater.exe")
+                    if (file != Path.Combine(savePath, "StickyUpdater.exe"))
                         File.Delete(file);
 
                 DirectoryInfo directory = new DirectoryInfo(savePath);

@@ -60,6 +60,19 @@ public class UpdaterTests : IDisposable
         Assert.Equal(before, Listing());
     }
 
+    [Fact]
+    public void SecondStartSaysUpToDateAndForgetsTheVersion()
+    {
+        Update();
+        Assert.True(File.Exists(Path.Combine(game, "StickyUpdater.exe")));
+        string[] updated = Listing();
+        Process updater = Start(null);
+        CloseBox(null);
+        Assert.True(updater.WaitForExit(30000));
+        Assert.Null(RecordedVersion());
+        Assert.Equal(updated, Listing());
+    }
+
     void Update()
     {
         Assert.True(Start(null).WaitForExit(60000));
@@ -82,7 +95,8 @@ public class UpdaterTests : IDisposable
 
     static void CloseBox(string caption)
     {
-        XDoTool($"search --sync --name \"^{caption}$\"");
+        if (caption != null)
+            XDoTool($"search --sync --name \"^{caption}$\"");
         XDoTool("search --sync --name \"^OK$\"");
         Thread.Sleep(500);
         XDoTool("key Return");
